@@ -120,6 +120,11 @@ namespace VP
 
 				string[] args;
 				args = Environment.GetCommandLineArgs();
+				if (args.Length < 2)
+				{
+					Console.WriteLine("No finger text given.");
+					return;
+				}
 				Console.WriteLine("1" + args[1]);
 				matchbuff = STR.Bin2Str(ref args[1], 32);
 				buflen = matchbuff.Length;
@@ -134,7 +139,8 @@ namespace VP
 					if (result == 1)
 					{
 						string fileName;
-						// fileSize states the 255-character capacity of fileName.
+						// fileSize passes in the 255-character capacity of fileName; after the call it holds
+						// the length of the name.
 						int fileSize = 255;
 
 						fileName = Strings.Space(255);
@@ -143,6 +149,7 @@ namespace VP
 
 						if (transaction == 0)
 						{
+							fileName = Strings.Left(fileName, fileSize);
 							Console.Write(fileName);
 
 							// Check if the file exists before creating a new one		

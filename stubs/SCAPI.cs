@@ -99,6 +99,7 @@ namespace VP
 			string envelope = Strings.Left(data, length);
 			File.WriteAllText(envelope + ".gms", envelope);
 			Put(ref fileName, Path.GetFullPath(envelope + ".gms"));
+			fileSize = Path.GetFullPath(envelope + ".gms").Length;
 			return 0;
 		}
 	}
