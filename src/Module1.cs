@@ -13,8 +13,8 @@ namespace VP
 		[STAThread]
 		public static void Main()
 		{
-			StreamWriter wrireader;
-			string TS;
+			StreamWriter writer;
+			string readerList;
 
 			int transaction = 99;
 			int PINLen = 0;
@@ -23,16 +23,16 @@ namespace VP
 
 			int caplength = 0;
 
-			Utilities STR = new Utilities();
+			Utilities utilities = new Utilities();
 			// SCAPI fills this preallocated 1000-character buffer; after Trim, an empty string
 			// means nothing was listed.
-			TS = Strings.Space(1000);
-			transaction = SCAPI.ListReader(ref TS, ref cindex);
-			TS = TS.Trim();
+			readerList = Strings.Space(1000);
+			transaction = SCAPI.ListReader(ref readerList, ref cindex);
+			readerList = readerList.Trim();
 
-			if (TS.Length > 0)
+			if (readerList.Length > 0)
 			{
-				string reader = TS.Substring(2);
+				string reader = readerList.Substring(2);
 				Console.Write(reader);
 
 				// Sentinel values are reset before each call so the values printed later come from
@@ -56,7 +56,7 @@ namespace VP
 
 					transaction = 99;
 					cindex = -99;
-					STR.Str2Bin("A000000054480001", ref capdu, ref caplength);
+					utilities.Str2Bin("A000000054480001", ref capdu, ref caplength);
 					transaction = SCAPI.SelectApplet(ref capdu[0], caplength, ref cindex);
 
 					if (transaction == 0)
@@ -64,19 +64,19 @@ namespace VP
 						transaction = 99;
 						cindex = -99;
 
-						int byffset = 0;
-						const int bytesToRead = 4;
+						int offsetHigh = 0;
+						const int offsetLow = 4;
 						const int dateBytesToRead = 13;
 
 						string cprDate;
 						cprDate = Strings.Space(dateBytesToRead);
 
-						transaction = SCAPI.ReadData(byffset, bytesToRead, dateBytesToRead, ref cprDate, ref cindex);
+						transaction = SCAPI.ReadData(offsetHigh, offsetLow, dateBytesToRead, ref cprDate, ref cindex);
 
 
 
 
-						STR.Str2Bin("A000000084060002", ref capdu, ref caplength); //pasive app
+						utilities.Str2Bin("A000000084060002", ref capdu, ref caplength); //pasive app
 						transaction = SCAPI.SelectApplet(ref capdu[0], caplength, ref cindex);
 
 						string serial = Strings.Space(16);
@@ -101,7 +101,7 @@ namespace VP
 
 			// This select runs whether or not the reader branch above ran, so the PIN check always
 			// follows it.
-			STR.Str2Bin("A000000084060002", ref capdu, ref caplength);
+			utilities.Str2Bin("A000000084060002", ref capdu, ref caplength);
 			transaction = SCAPI.SelectApplet(ref capdu[0], caplength, ref cindex);
 
 			transaction = SCAPI.VerifyPIN(1, 0, ref PINLen, ref cindex);
@@ -126,7 +126,7 @@ namespace VP
 					return;
 				}
 				Console.WriteLine("1" + args[1]);
-				matchbuff = STR.Bin2Str(ref args[1], 32);
+				matchbuff = utilities.Bin2Str(ref args[1], 32);
 				buflen = matchbuff.Length;
 
 				inbuf = Strings.Space(64);
@@ -160,9 +160,9 @@ namespace VP
 							System.Text.Encoding utf8 = new System.Text.UTF8Encoding(false);
 							// Append mode is set, but the delete above means each run starts from
 							// an empty file.
-							wrireader = My.MyProject.Computer.FileSystem.OpenTextFileWriter("vpout.txt", true, utf8);
-							wrireader.Write(fileName);
-							wrireader.Close();
+							writer = My.MyProject.Computer.FileSystem.OpenTextFileWriter("vpout.txt", true, utf8);
+							writer.Write(fileName);
+							writer.Close();
 						}
 					}
 			}

@@ -57,9 +57,9 @@ namespace VP
 			return 0;
 		}
 
-		public static int ReadData(int p1, int p2, int length, ref string data, ref int cindex)
+		public static int ReadData(int offsetHigh, int offsetLow, int length, ref string data, ref int cindex)
 		{
-			Put(ref data, Value(applet).Substring(p1 * 256 + p2, length));
+			Put(ref data, Value(applet).Substring(offsetHigh * 256 + offsetLow, length));
 			return 0;
 		}
 
