@@ -143,7 +143,7 @@ namespace VP
 						// the length of the name.
 						int fileSize = 255;
 
-						fileName = Strings.Space(255);
+						fileName = Strings.Space(fileSize);
 
 						transaction = SCAPI.EnvelopeGMSx(1, ref inbuf, outlen, ref fileName, ref fileSize, ref cindex);
 
